@@ -543,7 +543,7 @@ namespace BraneFen
             {
                 // The window is re-centred on the sub screen only for this exact wParam; the
                 // message is marked handled either way.
-                if ((int)wParam == unchecked((int)0x80000001))
+                if (unchecked((int)wParam.ToInt64()) == unchecked((int)0x80000001))
                 {
                     staticinstance.WindowCentering(Location.ToUpper);
                 }

@@ -185,7 +185,7 @@ namespace BraneFen
             // gap is left.
             if (LockIconHKLM == -1)
             {
-                this.GridBasic1.Visibility = Visibility.Collapsed;
+                this.GridLockIcon.Visibility = Visibility.Collapsed;
             }
             if (EasyMenuHKLM == -1)
             {
@@ -194,8 +194,8 @@ namespace BraneFen
             }
             if (EnlargeTitlebarButtonsHKLM == -1)
             {
-                this.GridBasic4.Visibility = Visibility.Collapsed;
-                this.GridBasic4Gap.Visibility = Visibility.Collapsed;
+                this.GridEnlargeTitleBarButtons.Visibility = Visibility.Collapsed;
+                this.GridEnlargeTitleBarButtonsGap.Visibility = Visibility.Collapsed;
             }
         }
 

@@ -115,7 +115,7 @@ namespace BraneFen
                             //メインウィンドウのハンドルがあるとき
                             if (pWnd != IntPtr.Zero)
                             {
-                                Window1.SetForegroundWindow((IntPtr)pWnd);
+                                Window1.SetForegroundWindow(pWnd);
                                 break;
                             }
                         }
@@ -496,8 +496,7 @@ namespace BraneFen
             Double dpiXFactor = 96.0 * source.CompositionTarget.TransformToDevice.M11;
             Double dpiYFactor = 96.0 * source.CompositionTarget.TransformToDevice.M22;
 
-            BraneFen.OthersAPI.Rect r;
-            r = new OthersAPI.Rect();
+            OthersAPI.Rect r = new OthersAPI.Rect();
             int iResult;
             if (loc == Location.ToMain)
             {
@@ -526,8 +525,7 @@ namespace BraneFen
         {
             staticinstance = this;
 
-            HwndSource _hwndSource;
-            _hwndSource = PresentationSource.FromVisual(this) as HwndSource;
+            HwndSource _hwndSource = PresentationSource.FromVisual(this) as HwndSource;
             _hwndSource.AddHook(new HwndSourceHook(WndProc));
         }
 

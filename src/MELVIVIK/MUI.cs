@@ -37,9 +37,7 @@ namespace MELVIVIK
         public const int IDS_TOSWNDCTL_MSG = 6024;
         public const int IDS_TOSWNDCTL_ON = 6025;
         public const int IDS_TOSWNDCTL_OFF = 6026;
-        /// <summary>
-        /// 6027 is not declared here.
-        /// </summary>
+        // 6027 is not declared here.
         public const int IDS_PROP_TITLE_RIGEL = 6028;
         public const int IDS_PROP_LOCKICON = 6029;
         /// <summary>
